@@ -2,7 +2,7 @@
  * Shows the saved URL in a WebView2 browser and provides the hidden way back to settings. The URL
  * is read from settings when the page is built. When the control loads, a browser environment is
  * created with a fixed data folder, context menus, dev tools and the status bar are turned off,
- * the page is opened and a touch-filter script is run. After every completed navigation, a nearly
+ * a touch-filter script is registered for every new document and the page is opened. After every completed navigation, a nearly
  * invisible corner element is injected whose click posts "open-settings" to the host, and the
  * message handler then navigates the frame to AuthenticationView.
  */
@@ -89,11 +89,6 @@ namespace KioskApp.Views
                 // Navigate to configured URL
                 if (!string.IsNullOrEmpty(WebUrl))
                 {
-                    // The completion handler is attached before Source is set, so the first load
-                    // also gets the settings element; a stored URL that the Uri constructor
-                    // rejects throws into the generic catch below.
-                    WebView.Source = new Uri(WebUrl);
-                    
                     // Inject JavaScript to filter phantom multi-touch gestures
                     string jsCode = @"
                     (function() {
@@ -117,13 +112,18 @@ namespace KioskApp.Views
                     })();
                 ";
                     
-                    // Runs once, right after Source is assigned; NavigationCompleted re-injects
-                    // only the settings element, not this filter. The last touchstart sets both
-                    // the start time and the finger count: a second finger down at 10 ms and a
-                    // lift at 40 ms gives 30 ms with two touches, so the default action is
-                    // cancelled, while a lift at 80 ms passes. The touchend listener is
-                    // non-passive because passive listeners cannot cancel.
-                    await WebView.CoreWebView2.ExecuteScriptAsync(jsCode);
+                    // Registered before Source is set, so it runs in every document that is
+                    // created from then on, the configured page included. The last touchstart
+                    // sets both the start time and the finger count: a second finger down at
+                    // 10 ms and a lift at 40 ms gives 30 ms with two touches, so the default
+                    // action is cancelled, while a lift at 80 ms passes. The touchend listener
+                    // is non-passive because passive listeners cannot cancel.
+                    await WebView.CoreWebView2.AddScriptToExecuteOnDocumentCreatedAsync(jsCode);
+
+                    // The completion handler is attached before Source is set, so the first load
+                    // also gets the settings element; a stored URL that the Uri constructor
+                    // rejects throws into the generic catch below.
+                    WebView.Source = new Uri(WebUrl);
                 }
             }
             catch (Microsoft.Web.WebView2.Core.WebView2RuntimeNotFoundException)
