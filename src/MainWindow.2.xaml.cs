@@ -44,7 +44,8 @@ namespace KioskApp
         private void MainWindow_KeyDown(object sender, KeyEventArgs e)
         {
             // Bloquer Alt+F4
-            if (e.Key == Key.F4 && (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
+            if ((e.Key == Key.F4 || (e.Key == Key.System && e.SystemKey == Key.F4)) &&
+                (Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt)
             {
                 e.Handled = true;
             }
