@@ -131,7 +131,7 @@ namespace KioskApp.Views
                     WindowStyle = ProcessWindowStyle.Hidden
                 };
 
-                var process = Process.Start(psi);
+                using var process = Process.Start(psi);
                 // Blocks the UI thread until PowerShell exits, so the refresh below reads the new
                 // value; if no process object is returned, nothing waits.
                 process?.WaitForExit();
