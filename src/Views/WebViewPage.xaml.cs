@@ -2,9 +2,10 @@
  * Shows the saved URL in a WebView2 browser and provides the hidden way back to settings. The URL
  * is read from settings when the page is built. When the control loads, a browser environment is
  * created with a fixed data folder, context menus, dev tools and the status bar are turned off,
- * a touch-filter script is registered for every new document and the page is opened. After every completed navigation, a nearly
- * invisible corner element is injected whose click posts "open-settings" to the host, and the
- * message handler then navigates the frame to AuthenticationView.
+ * a touch-filter script is registered for every new document and the page is opened. After every
+ * completed navigation, a nearly invisible corner element is injected whose click posts
+ * "open-settings" to the host, and the message handler then navigates the frame to
+ * AuthenticationView.
  */
 using KioskApp.Services;
 using Microsoft.Web.WebView2.Core;
