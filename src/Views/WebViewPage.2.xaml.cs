@@ -85,7 +85,7 @@ namespace KioskApp.Views
                     WebView.Source = new Uri(WebUrl);
                 }
             }
-            catch (Microsoft.Web.WebView2.Core.WebView2RuntimeNotFoundException)
+            catch (WebView2RuntimeNotFoundException)
             {
                 // A missing runtime gets its own message because nothing can be shown without it.
                 MessageBox.Show(

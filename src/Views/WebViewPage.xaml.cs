@@ -127,7 +127,7 @@ namespace KioskApp.Views
                     WebView.Source = new Uri(WebUrl);
                 }
             }
-            catch (Microsoft.Web.WebView2.Core.WebView2RuntimeNotFoundException)
+            catch (WebView2RuntimeNotFoundException)
             {
                 // Raised by environment creation when no WebView2 runtime is installed, because
                 // the null browser folder means the installed runtime is used.
